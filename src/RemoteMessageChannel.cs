@@ -14,6 +14,7 @@ namespace Sage.Messaging
         /// cache call goes through the same board.
         /// </summary>
         private IMessageBoard _mb;
+        private readonly object _mbLock = new object();
 
         /// <summary>
         /// Constructor.
@@ -89,16 +90,19 @@ namespace Sage.Messaging
         #region Support methods
 
         /// <summary>
-        /// The check and assignment are not locked, so two first calls arriving on different
-        /// remoting threads can each build a board.
+        /// The check and assignment are locked, so first calls arriving together on different
+        /// remoting threads share one board.
         /// </summary>
         protected IMessageBoard LocalMessageBoard
         {
             get
             {
-                if (_mb == null)
-                    _mb = CreateCatalogFactoryMethod();
-                return _mb;
+                lock (_mbLock)
+                {
+                    if (_mb == null)
+                        _mb = CreateCatalogFactoryMethod();
+                    return _mb;
+                }
             }
         }
 
@@ -116,7 +120,7 @@ namespace Sage.Messaging
         protected virtual IMessageBoard CreateCatalogFactoryMethod()
         {
             // Subclasses replace this to load the board from a different routing catalog; it is
-            // called at most once per instance unless the lazy check races.
+            // called at most once per instance.
             return MessageBoardFactory.Make();
         }
 

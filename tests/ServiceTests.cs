@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Sage.Messaging.Tests
@@ -136,6 +137,27 @@ namespace Sage.Messaging.Tests
             _board.TargetCache.RemoveRunningTargets("a");
             Assert.Throws<InvalidOperationException>(() => _board.SendMessage("<Message id=\"a\" />", null));
             Assert.Equal("b", _board.SendMessage("<Message id=\"b\" />", null));
+        }
+
+        /// <summary>
+        /// The service's dispatcher, slow to build its board.
+        /// </summary>
+        private class SlowDispatcher : RemoteTargetDispatcher
+        {
+            protected override IMessageBoard CreateCatalogFactoryMethod()
+            {
+                Thread.Sleep(200);
+                return base.CreateCatalogFactoryMethod();
+            }
+        }
+
+        [Fact]
+        public void TargetsAddedOnConcurrentFirstCallsAllStay()
+        {
+            var dispatcher = new SlowDispatcher();
+            Parallel.For(0, 2, i => ((ITargetCache)dispatcher).AddRunningTarget("m" + i, new NamedTarget("t" + i)));
+            for (int i = 0; i < 2; i++)
+                Assert.Equal("t" + i, ((IMessageChannel)dispatcher).SendMessage("<Message id=\"m" + i + "\" />", null));
         }
     }
 }
