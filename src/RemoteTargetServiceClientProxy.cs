@@ -55,7 +55,7 @@ namespace Sage.Messaging
                 // The channel is created on first access and reused afterwards; the null check is
                 // not locked.
                 if (_localChannel == null)
-                    _localChannel = (IMessageChannel)CreateMessageChannel(_localUrl);
+                    _localChannel = CreateMessageChannel(_localUrl);
                 return _localChannel;
             }
         }
@@ -68,7 +68,7 @@ namespace Sage.Messaging
             get
             {
                 if (_rtsChannel == null)
-                    _rtsChannel = (IMessageChannel)CreateMessageChannel(_serverUrl);
+                    _rtsChannel = CreateMessageChannel(_serverUrl);
                 return _rtsChannel;
             }
         }
@@ -83,7 +83,7 @@ namespace Sage.Messaging
                 // The cache and the channel for the same URL are created as separate remote
                 // objects, each requested through its own interface name.
                 if (_localCache == null)
-                    _localCache = (ITargetCache)CreateTargetCache(_localUrl);
+                    _localCache = CreateTargetCache(_localUrl);
                 return _localCache;
             }
         }
@@ -96,7 +96,7 @@ namespace Sage.Messaging
             get
             {
                 if (_rtsCache == null)
-                    _rtsCache = (ITargetCache)CreateTargetCache(_serverUrl);
+                    _rtsCache = CreateTargetCache(_serverUrl);
                 return _rtsCache;
             }
         }
