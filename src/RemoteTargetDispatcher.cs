@@ -33,8 +33,7 @@ namespace Sage.Messaging
         {
             // Received messages are answered synchronously through SendMessage, so the caller gets
             // the board's response XML directly.
-            String responseXml = LocalMessageBoard.SendMessage(xmlTypeDescriptor, argument);
-            return responseXml;
+            return LocalMessageBoard.SendMessage(xmlTypeDescriptor, argument);
         }
 
         #endregion
